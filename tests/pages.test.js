@@ -69,6 +69,10 @@ async function save(page) {
     await page.locator('#MainSaveButton:not([disabled])').waitFor({ state: 'attached' });
 }
 
+async function fillFields(page, values) {
+    for (const [name, value] of Object.entries(values)) await field(page, name).fill(value);
+}
+
 const list = async entity => (await fetch(`${baseUrl}/api/${entity}`)).json();
 
 test('Vendor Group List: add, edit and delete groups', async () => {
@@ -99,4 +103,41 @@ test('Vendor Group List: add, edit and delete groups', async () => {
     await page.locator('.tabulator-row').first().waitFor();
     assert.deepEqual(await column(page, 'name'), ['Group A2']);
     assert.deepEqual(await column(page, 'description'), ['First group']);
+});
+
+test('Vendor Contact List: numbered contacts with a vendor', async () => {
+    const page = await openPage('/VendorContacts/VendorContactList');
+    const vendor = field(page, 'VendorId').locator('select');
+    await openModal(page, 'Add');
+    await fillFields(page, { Name: 'Ann', PhoneNumber: '555-1', EmailAddress: 'ann@example.com', JobTitle: 'Buyer' });
+    await page.click('#MainSaveButton');
+    assert.equal(await error(page, 'VendorId').innerText(), 'Vendor is required.');
+    assert.equal(await error(page, 'Name').innerText(), '');
+    assert.deepEqual(await list('VendorContact'), []);
+
+    await vendor.selectOption({ label: 'Acme Supplies' });
+    await save(page);
+    await openModal(page, 'Add');
+    assert.equal(await vendor.inputValue(), '');
+    await fillFields(page, { Name: 'Bob', PhoneNumber: '555-2', EmailAddress: 'bob@example.com', JobTitle: 'Clerk' });
+    await vendor.selectOption({ label: 'Globex Trading' });
+    await save(page);
+    const numbers = await column(page, 'number');
+    assert.match(numbers[0], /^VC\d{5}$/);
+    assert.notEqual(numbers[0], numbers[1]);
+    assert.deepEqual(await column(page, 'vendor.name'), ['Acme Supplies', 'Globex Trading']);
+
+    await openModal(page, 'Edit', 'Ann');
+    assert.equal(await vendor.inputValue(), '1');
+    assert.equal(await field(page, 'Number').inputValue(), numbers[0]);
+    await vendor.selectOption({ label: 'Initech Parts' });
+    await save(page);
+    await openModal(page, 'Delete', 'Bob');
+    await save(page);
+
+    await page.reload();
+    await page.locator('.tabulator-row').first().waitFor();
+    assert.deepEqual(await column(page, 'number'), [numbers[0]]);
+    assert.deepEqual(await column(page, 'vendor.name'), ['Initech Parts']);
+    assert.deepEqual(await column(page, 'jobTitle'), ['Buyer']);
 });
