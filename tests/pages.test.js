@@ -141,3 +141,47 @@ test('Vendor Contact List: numbered contacts with a vendor', async () => {
     assert.deepEqual(await column(page, 'vendor.name'), ['Initech Parts']);
     assert.deepEqual(await column(page, 'jobTitle'), ['Buyer']);
 });
+
+test('Lead Contact List: numbered contacts with a lead, every field kept', async () => {
+    const page = await openPage('/LeadContacts/LeadContactList');
+    const lead = field(page, 'LeadId').locator('select');
+    const values = {
+        FullName: 'Cara Diaz', Description: 'Met at the fair', AddressStreet: '1 Main St', AddressState: 'CA',
+        AddressZipCode: '90001', AddressCountry: 'USA', MobileNumber: '555-10', PhoneNumber: '555-11', FaxNumber: '555-12',
+        Email: 'cara@example.com', Website: 'cara.example.com', WhatsApp: '555-13', LinkedIn: 'in/cara',
+        Facebook: 'fb/cara', Twitter: '@cara', Instagram: 'ig/cara'
+    };
+    await openModal(page, 'Add');
+    await fillFields(page, values);
+    await lead.selectOption({ label: 'Contoso Foods' });
+    await page.click('#MainSaveButton');
+    assert.equal(await error(page, 'AddressCity').innerText(), 'City is required.');
+    assert.equal(await error(page, 'FullName').innerText(), '');
+    assert.deepEqual(await list('LeadContact'), []);
+
+    await field(page, 'AddressCity').fill('Los Angeles');
+    await save(page);
+    await openModal(page, 'Add');
+    await fillFields(page, { ...values, FullName: 'Dan Eck', AddressCity: 'Denver' });
+    await lead.selectOption({ label: 'Fabrikam Homes' });
+    await save(page);
+    const numbers = await column(page, 'number');
+    assert.match(numbers[0], /^LC\d{5}$/);
+    assert.notEqual(numbers[0], numbers[1]);
+    assert.deepEqual(await column(page, 'lead.name'), ['Contoso Foods', 'Fabrikam Homes']);
+
+    await openModal(page, 'Edit', 'Cara Diaz');
+    assert.equal(await lead.inputValue(), '2');
+    for (const [name, value] of Object.entries({ ...values, AddressCity: 'Los Angeles', Number: numbers[0] }))
+        assert.equal(await field(page, name).inputValue(), value, name);
+    await field(page, 'LinkedIn').fill('in/cara-diaz');
+    await save(page);
+    await openModal(page, 'Delete', 'Dan Eck');
+    await save(page);
+
+    await page.reload();
+    await page.locator('.tabulator-row').first().waitFor();
+    assert.deepEqual(await column(page, 'number'), [numbers[0]]);
+    assert.deepEqual(await column(page, 'lead.name'), ['Contoso Foods']);
+    assert.equal((await list('LeadContact'))[0].linkedIn, 'in/cara-diaz');
+});
