@@ -42,7 +42,6 @@ static void MapCrud<T>(WebApplication app, string? numberPrefix = null) where T 
     var api = MapList<T>(app);
     api.MapPost("/", async (T item, AppDbContext db) =>
     {
-        item.Id = 0;
         db.Add(item);
         await db.SaveChangesAsync();
         if (item is INumbered numbered && numberPrefix != null)
